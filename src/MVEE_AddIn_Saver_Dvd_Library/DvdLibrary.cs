@@ -97,7 +97,7 @@ namespace SaverDvdLibrary
                     //Year
                     if (movie.Year != 0)
                     {
-                        metadata.MDRDVD.releaseDate = movie.Year + "01 01";
+                        metadata.MDRDVD.releaseDate = movie.Year + " 01 01";
                     }
                     //genre
                     string genre = string.Empty;
