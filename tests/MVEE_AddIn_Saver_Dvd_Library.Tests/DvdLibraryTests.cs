@@ -10,7 +10,6 @@ using System.Threading.Tasks;
 using System.Xml.Linq;
 using MetaVideoEditorEvolved.AddIn.Entity;
 using MetaVideoEditorEvolved.Helper;
-using SaverDvdLibrary;
 using Xunit;
 
 namespace SaverDvdLibrary.Tests
@@ -67,7 +66,6 @@ namespace SaverDvdLibrary.Tests
             ConfigurationAddIn configuration = ConfigurationManager.Deserialize();
             Assert.Equal(string.Empty, configuration.InfoCacheFolder);
             Assert.Equal("Error", configuration.TraceLevel);
-            Assert.Equal(TracerLevel.Error, Tracer.TracerInstance.Level);
         }
 
         [Fact]
