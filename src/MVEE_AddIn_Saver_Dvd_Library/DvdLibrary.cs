@@ -61,9 +61,9 @@ namespace SaverDvdLibrary
                     metadata.MDRDVD.dvdTitle = movie.Title;
                     //studio
                     string studio = string.Empty;
-                    foreach (string ls in movie.Studios)
+                    foreach (string studioName in movie.Studios)
                     {
-                        studio += ls + ";";
+                        studio += studioName + ";";
                     }
                     if (!string.IsNullOrEmpty(studio))
                     {
@@ -101,9 +101,9 @@ namespace SaverDvdLibrary
                     }
                     //genre
                     string genre = string.Empty;
-                    foreach (string gens in movie.Genres)
+                    foreach (string genreName in movie.Genres)
                     {
-                        genre += gens + ";";
+                        genre += genreName + ";";
                     }
                     if (!string.IsNullOrEmpty(genre))
                     {
